@@ -177,10 +177,23 @@ namespace Dalrazo.Blazor.Aplicacion.WebAssembly
 			Assembly[] v_ensamblados = BuscaEnsambladosConTiposDecoradosCon<ServicioAttribute>().ToArray();
 
 			IEnumerable<(Type? decoradoCon, ServicioAttribute? atributo)> v_servicios
-				= v_ensamblados.SelectMany(p_ensamblado => p_ensamblado.GetExportedTypes())
+				= v_ensamblados.SelectMany
+				(
+					p_ensamblado =>
+					{
+						try
+						{
+							return p_ensamblado.GetExportedTypes();
+						}
+						catch (ReflectionTypeLoadException ex)
+						{
+							return ex.Types;
+						}
+					}
+				)
 					.Select
 					(
-						p_tipo => (decoradoCon: p_tipo, atributo: p_tipo.GetCustomAttribute<ServicioAttribute>())
+						p_tipo => (decoradoCon: p_tipo, atributo: p_tipo?.GetCustomAttribute<ServicioAttribute>())
 					)
 					.Where(p => p.atributo != null);
 
@@ -219,7 +232,7 @@ namespace Dalrazo.Blazor.Aplicacion.WebAssembly
 				// Dynamic assemblies are skipped because they have no exported types to search.
 				if (v_ensamblado.IsDynamic) continue;
 
-				Type[]? v_tiposExportados;
+				Type?[]? v_tiposExportados;
 				try
 				{
 					v_tiposExportados = v_ensamblado.GetExportedTypes();
@@ -233,7 +246,7 @@ namespace Dalrazo.Blazor.Aplicacion.WebAssembly
 				}
 				if (v_tiposExportados != null)
 				{
-					bool v_decoradoConT = v_tiposExportados.Any(p_tipo => p_tipo.GetCustomAttribute<T>() != null);
+					bool v_decoradoConT = v_tiposExportados.Any(p_tipo => p_tipo?.GetCustomAttribute<T>() != null);
 					if (v_decoradoConT) yield return v_ensamblado;
 				}
 			}
