@@ -225,7 +225,7 @@ namespace Dalrazo.Blazor.Aplicacion.WebAssembly
 		{
 			// A snapshot of the assemblies loaded at this moment; assemblies loaded later are not
 			// searched for decorated types.
-			Assembly[] v_ensamblados = AppDomain.CurrentDomain.GetAssemblies().ToArray();
+			Assembly[] v_ensamblados = AppDomain.CurrentDomain.GetAssemblies();
 
 			foreach (Assembly v_ensamblado in v_ensamblados)
 			{
