@@ -176,7 +176,7 @@ namespace Dalrazo.Blazor.Aplicacion.WebAssembly
 			// register the same service type.
 			Assembly[] v_ensamblados = BuscaEnsambladosConTiposDecoradosCon<ServicioAttribute>().ToArray();
 
-			IEnumerable<(Type? decoradoCon, ServicioAttribute? atributo)> v_servicios
+			IEnumerable<(Type? tipo, ServicioAttribute? atributo)> v_servicios
 				= v_ensamblados.SelectMany
 				(
 					p_ensamblado =>
@@ -193,15 +193,15 @@ namespace Dalrazo.Blazor.Aplicacion.WebAssembly
 				)
 					.Select
 					(
-						p_tipo => (decoradoCon: p_tipo, atributo: p_tipo?.GetCustomAttribute<ServicioAttribute>())
+						p_tipo => (tipo: p_tipo, atributo: p_tipo?.GetCustomAttribute<ServicioAttribute>())
 					)
 					.Where(p => p.atributo != null);
 
-			foreach ((Type? decoradoCon, ServicioAttribute? atributo) in v_servicios)
+			foreach ((Type? tipo, ServicioAttribute? atributo) in v_servicios)
 			{
 				// The Where above keeps only entries with an attribute, and the type comes
 				// straight from the exported list, so these values are set here.
-				Type v_implementadoPor = decoradoCon!;
+				Type v_implementadoPor = tipo!;
 
 				// Any other lifetime value matches no case, and the type is silently not
 				// registered.
